@@ -504,18 +504,14 @@ int Elgin_ReducaoZ(const char *Data, const char *Hora) {
 }
 
 /* Relatórios da última Redução Z */
-static FILE *retorno(void) {
-	return fopen(ARQUIVO_RETORNO, "w");
-}
-
 static void linha(FILE *f, int coluna, const char *rotulo, const char *texto) {
 	fprintf(f, "%-*s: %s\n", coluna - 2, rotulo, texto);
 }
 
 /* Registro 60 mestre: o valor começa na coluna 28 */
 static int tipo60(void) {
-	char n[8][16];
-	FILE *f = retorno();
+	char n[6][16];
+	FILE *f = fopen(ARQUIVO_RETORNO, "w");
 	if(!f)
 		return falha(-8);
 	sprintf(n[0], "%04d", ultima.numero);
@@ -565,7 +561,7 @@ int Elgin_MapaResumo(void) {
 		ultima.cancelamentos, 0, ultima.aliquota[8], 0, 0, tributado, ultima.aliquota[6], ultima.aliquota[7], 0,
 		0, 0, 0, ultima.troco, ultima.totalizador[0], ultima.totalizador[1], 0, 0, 0 };
 	char ecf[8];
-	FILE *f = retorno();
+	FILE *f = fopen(ARQUIVO_RETORNO, "w");
 	if(!f)
 		return falha(-8);
 	sprintf(ecf, "%03d", NUMERO_ECF);

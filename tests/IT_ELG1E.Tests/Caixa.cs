@@ -23,6 +23,8 @@ namespace IT_ELG1E.Tests {
 		}
 
 		public void Dispose() {
+			// Um teste que falhou no meio não deixa cupom aberto para os seguintes
+			Elgin.Elgin_CancelaCupom();
 			Console.SetError(stderr);
 		}
 
