@@ -29,13 +29,13 @@ namespace Caixa {
 			List<string> args = partes.Skip(1).ToList();
 			// Os valores por referência não são digitados: o driver os devolve
 			// As sobrecargas com menos parâmetros de texto são tentadas primeiro: texto aceita qualquer argumento
-			MethodInfo[] chamadas = typeof(DLL_IMP).GetMethods()
-				.Where(m => m.Name == "KCMS_" + partes[0] && m.GetParameters().Count(p => !p.ParameterType.IsByRef) == args.Count)
+			MethodInfo[] mesmoNome = typeof(DLL_IMP).GetMethods().Where(m => m.Name == "KCMS_" + partes[0]).ToArray();
+			MethodInfo[] chamadas = mesmoNome
+				.Where(m => m.GetParameters().Count(p => !p.ParameterType.IsByRef) == args.Count)
 				.OrderBy(m => m.GetParameters().Count(p => p.ParameterType == typeof(string))).ToArray();
 			if(chamadas.Length == 0) {
-				if(typeof(DLL_IMP).GetMethods().Any(m => m.Name == "KCMS_" + partes[0]))
-					Console.WriteLine("Argumentos errados para " + partes[0] + ": " + string.Join(" | ", typeof(DLL_IMP).GetMethods()
-						.Where(m => m.Name == "KCMS_" + partes[0])
+				if(mesmoNome.Length > 0)
+					Console.WriteLine("Argumentos errados para " + partes[0] + ": " + string.Join(" | ", mesmoNome
 						.Select(m => string.Join(";", m.GetParameters().Where(p => !p.ParameterType.IsByRef).Select(p => p.Name)))));
 				else
 					Console.WriteLine("Chamada desconhecida: " + partes[0]);

@@ -307,10 +307,14 @@ int Elgin_IniciaFechamentoCupom(const char *AcresDesc, const char *TipAcreDesc, 
 	return feito();
 }
 
-/* Paga o cupom totalizado ou o recebimento não fiscal aberto */
+/* Paga-se e fecha-se o cupom totalizado ou o recebimento não fiscal aberto */
+static int em_pagamento(void) {
+	return (documento == CUPOM && totalizado) || documento == RECEBIMENTO;
+}
+
 int Elgin_EfetuaFormaPagamento(const char *Desc, const char *Valor) {
 	PORTA;
-	if(!(documento == CUPOM && totalizado) && documento != RECEBIMENTO)
+	if(!em_pagamento())
 		return falha(8000);
 	if(procura(formas, 5, Desc) < 0)
 		return falha(8014);
@@ -321,7 +325,7 @@ int Elgin_EfetuaFormaPagamento(const char *Desc, const char *Valor) {
 
 int Elgin_TerminaFechamentoCupom(const char *Mensagem) {
 	PORTA;
-	if(!(documento == CUPOM && totalizado) && documento != RECEBIMENTO)
+	if(!em_pagamento())
 		return falha(8000);
 	centavos total = subtotal() + ajuste;
 	if(pago < total)
