@@ -90,7 +90,8 @@ static long long milesimos(const char *s) {
 }
 
 static centavos valor(const char *s) {
-	return (milesimos(s) + 5) / 10;
+	centavos m = milesimos(s);
+	return (m + (m < 0 ? -5 : 5)) / 10;
 }
 
 static const char *reais(centavos c) {
