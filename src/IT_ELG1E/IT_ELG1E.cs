@@ -1939,7 +1939,7 @@ namespace IT_ELG1E {
 				}
 				catch (System.Exception)
 				{
-                    rt = false;
+                    return false;
 				}
 
 				rt = MP.PreencheMapaResumo(Dt_Movimento,NrEcf,CooInicial,CooFinal,TotCupFiscal,TotCupCancel,CooCancelada,

@@ -137,6 +137,10 @@ namespace IT_ELG1E.Tests {
 			Assert.Equal(Z.Dt_Movimento, MP.Dt_Movimento);
 			Assert.Equal(Z.CooFinal, MP.CooFinal);
 			Assert.Equal(Z.GranTotalFinal, MP.GranTotalFinal);
+			// Sem os relatórios da impressora, o mapa não é lido: falha e não zera o que já tinha
+			Assert.True(ecf.KCMS_FecharPorta("COM1"));
+			Assert.False(ecf.KCMS_MapaResumo(ref MP));
+			Assert.Equal(Z.CooFinal, MP.CooFinal);
 		}
 
 		[Fact]

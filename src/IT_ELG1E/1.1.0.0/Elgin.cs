@@ -112,7 +112,7 @@ namespace IT_ELG1E
         unsafe public static extern int Elgin_VerificaEstadoImpressora(ref int ACK, ref int ST1, ref int ST2);
 
         [DllImport(@"Elgin.dll", CharSet = CharSet.Ansi)]
-        unsafe public static extern int Elgin_StatusEstendidoMFD(int iStatus);
+        unsafe public static extern int Elgin_StatusEstendidoMFD(ref int iStatus);
 
         [DllImport(@"Elgin.dll", CharSet = CharSet.Ansi)]
         unsafe public static extern int Elgin_RetornoImpressora(ref int CodErro, StringBuilder MensagemErro);
