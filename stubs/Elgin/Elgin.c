@@ -1,6 +1,6 @@
 /* Stand-in do Elgin.dll, o driver nativo da impressora fiscal (ECF) Elgin que IT_ELG1E chama.
  * Não é o driver do fabricante: é uma impressora só, em memória, para um processo, com apenas as
- * funções que IT_ELG1E.cs chama e as assinaturas de src/IT_ELG1E/1.1.0.0/Elgin.cs.
+ * funções que IT_ELG1E.cs chama e as assinaturas de src/IT_ELG1E/Elgin.cs.
  * Cada função devolve 1 quando feita; falhando devolve 0 (-1 com a porta fechada) e guarda o código
  * que Elgin_RetornoImpressora entrega, da tabela do próprio driver (RetornoElgin).
  * O que a impressora imprimiria vai para a saída padrão; os relatórios vão para c:\RETORNO.txt
