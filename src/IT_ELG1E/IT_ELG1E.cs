@@ -1682,7 +1682,7 @@ namespace IT_ELG1E {
 				string Linha = "";
 				for(int i = 0; i < Linhas.Count; i++) {
 					if(Linhas[i] != null) {
-						if(Linhas[i].ToString() != "") {
+						if(Linhas[i] != "") {
 							Linha += ConvertValue.ToString(Linhas[i], 48);
 						}
 					}
@@ -1892,50 +1892,50 @@ namespace IT_ELG1E {
 				
 				try
 				{
-					Dt_Movimento = ConvertValue.ToDateTime((Retorno60[2].ToString().Substring(27,(Retorno60[2].ToString().Length-27))));
-					NrEcf = ConvertValue.ToInt(ConvertValue.ToInt((Retorno60[4].ToString().Substring(27,(Retorno60[4].ToString().Length-27))).Trim()));
-					CooInicial = ConvertValue.ToInt(ConvertValue.ToInt((Retorno60[8].ToString().Substring(27,(Retorno60[8].ToString().Length-27))).Trim()));
+					Dt_Movimento = ConvertValue.ToDateTime((Retorno60[2].Substring(27,(Retorno60[2].Length-27))));
+					NrEcf = ConvertValue.ToInt((Retorno60[4].Substring(27,(Retorno60[4].Length-27))).Trim());
+					CooInicial = ConvertValue.ToInt((Retorno60[8].Substring(27,(Retorno60[8].Length-27))).Trim());
 					string Buff = "0000";
 					Elgin.Elgin_NumeroCuponsCancelados(ref Buff);
 					CooCancelada = ConvertValue.ToInt(Buff);;
-					string strAux = (Retorno60[9].ToString().Substring(27,(Retorno60[9].ToString().Length-27))).Trim();
+					string strAux = (Retorno60[9].Substring(27,(Retorno60[9].Length-27))).Trim();
 					CooFinal = ConvertValue.ToInt(ConvertValue.ToDecimal(strAux).ToString());
-					strAux = (Retorno60[6].ToString().Substring(27,(Retorno60[6].ToString().Length-27))).Trim();
+					strAux = (Retorno60[6].Substring(27,(Retorno60[6].Length-27))).Trim();
 					TotCupFiscal = ConvertValue.ToInt(ConvertValue.ToDecimal(strAux).ToString());
-					strAux = (Retorno60[7].ToString().Substring(27,(Retorno60[7].ToString().Length-27))).Trim();
+					strAux = (Retorno60[7].Substring(27,(Retorno60[7].Length-27))).Trim();
 					TotCupCancel = ConvertValue.ToInt(ConvertValue.ToDecimal(strAux).ToString());
-					GranTotalInicial = ConvertValue.ToDecimal((Retorno63[2].ToString().Substring(26,(Retorno63[2].ToString().Length-26))).Trim());
-					strAux = (Retorno60[11].ToString().Substring(27,(Retorno60[11].ToString().Length-27))).Trim();
+					GranTotalInicial = ConvertValue.ToDecimal((Retorno63[2].Substring(26,(Retorno63[2].Length-26))).Trim());
+					strAux = (Retorno60[11].Substring(27,(Retorno60[11].Length-27))).Trim();
 					GranTotalFinal =ConvertValue.ToDecimal(strAux);
 					GTDiferenca = GranTotalFinal - GranTotalInicial;
 
-					ValDeskCupFiscal = ConvertValue.ToDecimal(Retorno63[4].ToString().Substring(26).Trim());
+					ValDeskCupFiscal = ConvertValue.ToDecimal(Retorno63[4].Substring(26).Trim());
 					
-					ValAcrCupFiscal = ConvertValue.ToDecimal(Retorno63[6].ToString().Substring(26).Trim());
+					ValAcrCupFiscal = ConvertValue.ToDecimal(Retorno63[6].Substring(26).Trim());
 					
-					ValorNTRegistradoFiscal = ConvertValue.ToDecimal(Retorno63[3].ToString().Substring(26).Trim());;
+					ValorNTRegistradoFiscal = ConvertValue.ToDecimal(Retorno63[3].Substring(26).Trim());;
 
-					ValorISSNF = ConvertValue.ToDecimal(Retorno63[8].ToString().Substring(26).Trim());;
+					ValorISSNF = ConvertValue.ToDecimal(Retorno63[8].Substring(26).Trim());;
 					
-					ValCancCupFiscal = ConvertValue.ToDecimal(Retorno63[9].ToString().Substring(26).Trim());;
+					ValCancCupFiscal = ConvertValue.ToDecimal(Retorno63[9].Substring(26).Trim());;
 					
-					ValDeskSubTotCupFiscal = ConvertValue.ToDecimal(Retorno63[10].ToString().Substring(26).Trim());
-					SubsTributariaICMS = ConvertValue.ToDecimal(Retorno63[11].ToString().Substring(26).Trim());;
-					ValCancSubTotCupFiscal = ConvertValue.ToDecimal(Retorno63[12].ToString().Substring(26).Trim());
-					ValorLancamentoGerencial = ConvertValue.ToDecimal(Retorno63[13].ToString().Substring(26).Trim());
-					ICMSAliq = ConvertValue.ToDecimal(Retorno63[14].ToString().Substring(26).Trim());;
-					ICMSIsenAliq = ConvertValue.ToDecimal(Retorno63[15].ToString().Substring(26).Trim());;
-					ICMSNAliq = ConvertValue.ToDecimal(Retorno63[16].ToString().Substring(26).Trim());;
-					ICMSSobreAliq = ConvertValue.ToDecimal(Retorno63[17].ToString().Substring(26).Trim());;
-					ReducaoICMSAliq = ConvertValue.ToDecimal(Retorno63[18].ToString().Substring(26).Trim());;
-					AcrescimoICMSAliq = ConvertValue.ToDecimal(Retorno63[19].ToString().Substring(26).Trim());;
-					CancelamentoICMSAliq = ConvertValue.ToDecimal(Retorno63[20].ToString().Substring(26).Trim());;
-					ValorTroco = ConvertValue.ToDecimal(Retorno63[21].ToString().Substring(26).Trim());
-					ValorSangria = ConvertValue.ToDecimal(Retorno63[22].ToString().Substring(26).Trim());
-					ValorSuprimento = ConvertValue.ToDecimal(Retorno63[23].ToString().Substring(26).Trim());
-					ValorConfRedZAnt = ConvertValue.ToDecimal(Retorno63[24].ToString().Substring(26).Trim());
-					ValorEntrada = ConvertValue.ToDecimal(Retorno63[25].ToString().Substring(26).Trim());
-					ValorConferencia = ConvertValue.ToDecimal(Retorno63[26].ToString().Substring(26).Trim());
+					ValDeskSubTotCupFiscal = ConvertValue.ToDecimal(Retorno63[10].Substring(26).Trim());
+					SubsTributariaICMS = ConvertValue.ToDecimal(Retorno63[11].Substring(26).Trim());;
+					ValCancSubTotCupFiscal = ConvertValue.ToDecimal(Retorno63[12].Substring(26).Trim());
+					ValorLancamentoGerencial = ConvertValue.ToDecimal(Retorno63[13].Substring(26).Trim());
+					ICMSAliq = ConvertValue.ToDecimal(Retorno63[14].Substring(26).Trim());;
+					ICMSIsenAliq = ConvertValue.ToDecimal(Retorno63[15].Substring(26).Trim());;
+					ICMSNAliq = ConvertValue.ToDecimal(Retorno63[16].Substring(26).Trim());;
+					ICMSSobreAliq = ConvertValue.ToDecimal(Retorno63[17].Substring(26).Trim());;
+					ReducaoICMSAliq = ConvertValue.ToDecimal(Retorno63[18].Substring(26).Trim());;
+					AcrescimoICMSAliq = ConvertValue.ToDecimal(Retorno63[19].Substring(26).Trim());;
+					CancelamentoICMSAliq = ConvertValue.ToDecimal(Retorno63[20].Substring(26).Trim());;
+					ValorTroco = ConvertValue.ToDecimal(Retorno63[21].Substring(26).Trim());
+					ValorSangria = ConvertValue.ToDecimal(Retorno63[22].Substring(26).Trim());
+					ValorSuprimento = ConvertValue.ToDecimal(Retorno63[23].Substring(26).Trim());
+					ValorConfRedZAnt = ConvertValue.ToDecimal(Retorno63[24].Substring(26).Trim());
+					ValorEntrada = ConvertValue.ToDecimal(Retorno63[25].Substring(26).Trim());
+					ValorConferencia = ConvertValue.ToDecimal(Retorno63[26].Substring(26).Trim());
 				}
 				catch (System.Exception)
 				{
@@ -2076,7 +2076,6 @@ namespace IT_ELG1E {
 			bool _rt = false;
 			try{
 				string clicheUsuario = this.SetTamanho(Valor,14);
-				string ValorSup = this.SetTamanho(this.ConvertFormaPGTO(1), 16);
 				int Ret = Elgin.Elgin_RecebimentoNaoFiscal("02", clicheUsuario, "Dinheiro");
 				
 				if(Ret != 1)
@@ -2281,10 +2280,10 @@ namespace IT_ELG1E {
 				}
 				else
 				{
-					string AccCamp = ((enmTipoDescontoAcrescimo)Acresc_ou_Desc).ToString().Substring(0,1);
-					string TpAcrescCamp = ((enmTipoValorPercentual) Tipo_Acresc_Desc) == enmTipoValorPercentual.Valor ?  "$" : "%";
+					string AccCamp = Acresc_ou_Desc.ToString().Substring(0,1);
+					string TpAcrescCamp = Tipo_Acresc_Desc == enmTipoValorPercentual.Valor ?  "$" : "%";
 
-					Ret = Elgin.Elgin_AcrescimoDescontoSubtotalRecebimentoMFD(AccCamp, TpAcrescCamp, (Valor_Acresc_Desc).ToString());
+					Ret = Elgin.Elgin_AcrescimoDescontoSubtotalRecebimentoMFD(AccCamp, TpAcrescCamp, Valor_Acresc_Desc.ToString());
 					
 					if(Ret != 1)
 					{
