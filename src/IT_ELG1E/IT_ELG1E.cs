@@ -977,7 +977,7 @@ namespace IT_ELG1E {
 			return _rt;
         }
 
-        private DateTime ConvetDate(string sData) {
+        private DateTime ConvertDate(string sData) {
 			DateTime rt = DateTime.Now;
 			try {
 				rt = System.Convert.ToDateTime(sData); 
@@ -988,7 +988,7 @@ namespace IT_ELG1E {
 			return rt;
         }
 
-        private int ConvetInt(string sInt) {
+        private int ConvertInt(string sInt) {
 			int rt = 0;
 			try {
 				rt = System.Convert.ToInt32(sInt);
@@ -999,7 +999,7 @@ namespace IT_ELG1E {
 			return rt;
         }
 
-        private decimal ConvetDecimal(string sDec) {
+        private decimal ConvertDecimal(string sDec) {
 			decimal rt = 0;
 			try {
 				rt = System.Convert.ToDecimal(sDec);
@@ -2041,8 +2041,8 @@ namespace IT_ELG1E {
 		{
 			bool _rt = false;
 			try{
-				string clicheUsuario = this.SetTamanho(Valor,14);				
-				int Ret = Elgin.Elgin_Sangria(clicheUsuario);
+				string VlrEmitido = this.SetTamanho(Valor,14);				
+				int Ret = Elgin.Elgin_Sangria(VlrEmitido);
 				
 				if(Ret != 1)
 				{
@@ -2075,8 +2075,8 @@ namespace IT_ELG1E {
 			// Recebe um valor de entrada de caixa
 			bool _rt = false;
 			try{
-				string clicheUsuario = this.SetTamanho(Valor,14);
-				int Ret = Elgin.Elgin_RecebimentoNaoFiscal("02", clicheUsuario, "Dinheiro");
+				string VlrEmitido = this.SetTamanho(Valor,14);
+				int Ret = Elgin.Elgin_RecebimentoNaoFiscal("02", VlrEmitido, "Dinheiro");
 				
 				if(Ret != 1)
 				{
