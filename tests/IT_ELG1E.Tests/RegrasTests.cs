@@ -5,7 +5,7 @@ using Kcms.Class;
 using Xunit;
 
 namespace IT_ELG1E.Tests {
-	// As regras em que os trabalhos se apoiam
+	// As regras em que as rotinas do driver se apoiam
 	public class RegrasTests : Caixa {
 		[Fact]
 		public void RetornoElginLevaOErroAoLog() {

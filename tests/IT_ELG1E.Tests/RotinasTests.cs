@@ -7,8 +7,8 @@ using Xunit;
 using static IT_ABS.DLL_IMP;
 
 namespace IT_ELG1E.Tests {
-	// Um teste por trabalho do driver
-	public class TrabalhosTests : Caixa {
+	// Um teste por rotina do driver
+	public class RotinasTests : Caixa {
 		[Fact]
 		public void PortaFechadaEAbertaDeNovo() {
 			Assert.True(ecf.KCMS_FecharPorta("COM1"));
